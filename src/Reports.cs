@@ -406,8 +406,9 @@ namespace ReportViewer
 
 
                                     // When parameters exist, the parameter form takes the viewer
-                                    // and web URL and shows them later. Without parameters, both
-                                    // the viewer and the web view open now.
+                                    // and web URL and shows them later. Without parameters, the
+                                    // viewer opens now, and the web view too while VIEW_WEB_REPORT
+                                    // allows it.
                                     if (parameters != null)
                                     {
                                         ReportParameters objReportParameters = new ReportParameters();
@@ -424,9 +425,12 @@ namespace ReportViewer
                                     {
                                         objReportViewer.Show();
 
+                                        if (Constants.VIEW_WEB_REPORT)
+                                        {
                                             ReportViewerWeb frm = new ReportViewerWeb();
                                             frm.WebBrowser.Url = new System.Uri(url);
                                             frm.Show();
+                                        }
                                     }
                                     break;
 
