@@ -361,7 +361,16 @@ namespace ReportViewer
         {
                 if (reportName != null)
                 {
-                    
+                    if (reportName == "<--")
+                    {
+                        // Reading previousFolder pops, so the first read drops the folder now shown
+                        // and the second returns its parent, which PopulateReports pushes again.
+                        string shownFolder = this.previousFolder;
+                        string prevFolder = this.previousFolder;
+                        this.PopulateReports(prevFolder);
+                        return;
+                    }
+
                     // The folder is read by peeking, so the history is not changed here.
                     CatalogItem[] items = this.objRS.ListChildren(this.currentFolder, false);
 
@@ -459,18 +468,6 @@ namespace ReportViewer
                                 default:
                                     // Raised for any enum value not handled above.
                                     throw (new ApplicationException(string.Format("Unknown type - {0}", items[cnt].Type)));
-                            }
-                        }
-                        else
-                        {
-                            // This check runs for every non-matching item, so it pops and reloads
-                            // once per catalog entry. An empty folder never reaches it.
-                            if (reportName == "<--")
-                            {
-                                // Reading previousFolder pops the current folder off the stack,
-                                // and PopulateReports then pushes the target again.
-                                string prevFolder = this.previousFolder;
-                                this.PopulateReports(prevFolder);
                             }
                         }
                     }
