@@ -16,6 +16,7 @@ namespace Example
         {
             Form main = new Form();
             main.Text = "Contoso";
+            main.ClientSize = new System.Drawing.Size(800, 600);
             main.Shown += delegate
             {
                 Reports reports = new Reports();
