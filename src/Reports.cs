@@ -88,9 +88,8 @@ namespace ReportViewer
         {
             get
             {
-                // An empty folder is turned into a backslash and stored, so later reads return
-                // that and not "/".
-                if (this.reportFolderField == "" ) this.reportFolderField = "\\";
+                // An empty folder means the root, so it is turned into "/" and stored.
+                if (this.reportFolderField == "" ) this.reportFolderField = "/";
                 
                 return this.reportFolderField;
             }
