@@ -329,9 +329,8 @@ namespace ReportViewer
             }
             catch (SoapException soapE)
             {
-                // soapE.Detail can be null for some faults, and then this line throws instead of
-                // showing a message.
-                MessageBox.Show(soapE.Detail.InnerXml, "Report Viewer");
+                // soapE.Detail can be null for some faults, and then the fault's message is shown.
+                MessageBox.Show(soapE.Detail != null ? soapE.Detail.InnerXml : soapE.Message, "Report Viewer");
             }
 
             return null;
