@@ -531,6 +531,7 @@ namespace ReportViewer
             //fullscreenform
 
             Effect effect = new Effect();
+            DrawingGraphics.Dispose();
             DrawingGraphics = effect.CreateGraphics();
 
             //animacions
@@ -560,6 +561,9 @@ namespace ReportViewer
                 twidth+=2;
                 theigth+=2;
             }
+
+            DrawingGraphics.Dispose();
+            Back.Dispose();
 
             #endregion
 
