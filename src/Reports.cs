@@ -536,30 +536,30 @@ namespace ReportViewer
 
             //animacions
 
-            int counter = 0;
-            int timer = 0;
+            int left = 0;
+            int top = 0;
             int twidth = sWidth;
-            int theigth = sHeight;
+            int theight = sHeight;
 
             // Each step shrinks the width and height by 2 and moves the origin by 1, so the image
             // stays centred. It runs until the width drops below zero.
             while (twidth >= 0) 
             {
-                DrawingGraphics.DrawImage(Back, counter, timer, twidth, theigth);
-                counter++;
-                timer++;
+                DrawingGraphics.DrawImage(Back, left, top, twidth, theight);
+                left++;
+                top++;
                 twidth-=2;
-                theigth-=2;
+                theight-=2;
             }
 
             // Reverses the steps back out to full width.
             while (twidth <= sWidth) 
             {
-                DrawingGraphics.DrawImage(Back, counter, timer, twidth, theigth);
-                counter--;
-                timer--;
+                DrawingGraphics.DrawImage(Back, left, top, twidth, theight);
+                left--;
+                top--;
                 twidth+=2;
-                theigth+=2;
+                theight+=2;
             }
 
             DrawingGraphics.Dispose();
