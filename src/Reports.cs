@@ -520,7 +520,7 @@ namespace ReportViewer
             sWidth = sBounds.Width;
             // Both sizes come from the screen containing point (0,0), which is the primary
             // monitor.
-            sHeight = Screen.GetBounds(new Point(0, 0)).Height;
+            sHeight = sBounds.Height;
 
             Bitmap Back = new Bitmap(sWidth, sHeight);
             Graphics DrawingGraphics = Graphics.FromImage(Back);
