@@ -258,18 +258,18 @@ namespace ReportViewer
         /// </summary>
         private ReportParameter[] FindParametersForReport(CatalogItem[] items, int cnt)
         {
-            string reportName;
+            string reportPath;
             string historyID = null;
             bool forRendering = false;
             ParameterValue[] values = null;
             ReportParameter[] parameters = null;
 
-            reportName = items[cnt].Path;
+            reportPath = items[cnt].Path;
             try
             {
                 // Passing forRendering as false with no values asks for the parameter definitions,
                 // not values checked against a render.
-                parameters = this.objRS.GetReportParameters(reportName, historyID, forRendering, values, null);
+                parameters = this.objRS.GetReportParameters(reportPath, historyID, forRendering, values, null);
                 Hashtable dependencies = new Hashtable();
 
                 if (parameters != null)
