@@ -203,7 +203,7 @@ namespace ReportViewer
                 // The back entry "<--" appears only below the starting folder. At the start folder
                 // or root, the path is pushed here and again after the listing, so it sits twice
                 // on the stack.
-                if (reportDirectory != ReportFolder && reportDirectory != "" && reportDirectory != "/" && (reportDirectory != null) == true)
+                if (reportDirectory != ReportFolder && reportDirectory != "" && reportDirectory != "/" && reportDirectory != null)
                 {
                     lstReports.Items.Add("<--");
                 }
@@ -243,7 +243,7 @@ namespace ReportViewer
             
             // ShowDialog is only called while the form is hidden, so navigating inside an open
             // dialog does not open a second modal loop.
-            if ((this.Visible == false))
+            if (this.Visible == false)
                 ShowDialog();
             
         }
@@ -400,7 +400,7 @@ namespace ReportViewer
                                     string url;
                                     if (System.Configuration.ConfigurationManager.AppSettings["ReportURL"] != null)
                                     {
-                                        url = string.Format("{0}" , System.Configuration.ConfigurationManager.AppSettings["ReportURL"]);
+                                        url = System.Configuration.ConfigurationManager.AppSettings["ReportURL"];
                                     }
                                     else
                                     {
@@ -448,19 +448,19 @@ namespace ReportViewer
                                     break;
 
                                 case ItemTypeEnum.DataSource:
-				                    MessageBox.Show(string.Format("Sorry you can not open Data Sources from here"), "Report Viewer");
+				                    MessageBox.Show("Sorry you can not open Data Sources from here", "Report Viewer");
 				                    break;
 
                                 case ItemTypeEnum.LinkedReport:
-                                    MessageBox.Show(string.Format("Sorry you can not open Linked Reports from here"), "Report Viewer");
+                                    MessageBox.Show("Sorry you can not open Linked Reports from here", "Report Viewer");
                                     break;
 
                                 case ItemTypeEnum.Resource:
-                                    MessageBox.Show(string.Format("Sorry you can not open Resources from here"), "Report Viewer");
+                                    MessageBox.Show("Sorry you can not open Resources from here", "Report Viewer");
                                     break;
 
                                 case ItemTypeEnum.Unknown:
-                                    MessageBox.Show(string.Format("Sorry this is an unknown type"), "Report Viewer");
+                                    MessageBox.Show("Sorry this is an unknown type", "Report Viewer");
                                     break;
 
                                 default:
